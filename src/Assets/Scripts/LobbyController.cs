@@ -47,11 +47,11 @@ public class LobbyController : MonoBehaviour
 
         if (canPlay == 1)
         {
-            StartCoroutine(StartGametRoutine());
+            StartCoroutine(StartGameRoutine());
         }
     }
 
-    IEnumerator StartGametRoutine()
+    IEnumerator StartGameRoutine()
     {
         // สั่งเล่นเสียงปิด
         if (SoundManager.Instance != null)
