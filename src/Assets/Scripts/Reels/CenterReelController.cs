@@ -16,7 +16,7 @@ public class CenterReelController : MonoBehaviour
     private bool waitingForStop = false;
     private float timer = 0f;
     private int targetIndex = 0;
-    private bool targetX = false;
+    private bool targetEx = false;
 
     void Start()
     {
@@ -60,7 +60,7 @@ public class CenterReelController : MonoBehaviour
         {
             targetIndex = Random.Range(0, 7);
         }
-        targetX = ex;
+        targetEx = ex;
 
         timer = 0f;
         waitingForStop = true;
@@ -81,7 +81,7 @@ public class CenterReelController : MonoBehaviour
         }
 
         print("Ex: " + targetIndex);
-        print("Ex Bool : " + targetX);
+        print("Ex Bool : " + targetEx);
 
     }
 
@@ -103,7 +103,7 @@ public class CenterReelController : MonoBehaviour
 
             centerResultSprite.gameObject.SetActive(true);
             print("Ex Tw: " + targetIndex);
-            print("ExBool Tw: " + targetX);
+            print("ExBool Tw: " + targetEx);
         }
 
 
