@@ -270,17 +270,17 @@ public class SlotGameController : MonoBehaviour
         int prevResultValue = response.data.display_result.result_value;
 
         int finalResultValue = prevResultValue;
-        bool is2x = false;
+        bool isExSpin = false;
 
         if (exType == "2x")
         {
             finalResultValue = 7;
-            is2x = true;
+            isExSpin = true;
         }
         else if (exType == "4x")
         {
             finalResultValue = 8;
-            is2x = true;
+            isExSpin = true;
         }
 
         if (string.IsNullOrEmpty(newSlotCode))
@@ -299,7 +299,7 @@ public class SlotGameController : MonoBehaviour
                 wheelSpinner.StartSpinToResult(prevResultValue, newSlotCode);
 
             if (centerReelController != null)
-                centerReelController.StartSpin(finalResultValue, is2x);
+                centerReelController.StartSpin(finalResultValue, isExSpin);
         }
 
         SetStatus("Spinning...");
@@ -408,17 +408,17 @@ public class SlotGameController : MonoBehaviour
         }
 
         int finalResultValue = prevResultValue;
-        bool is2xSpin = false;
+        bool isExSpin = false;
 
         if (resultValueEx == "2x")
         {
             finalResultValue = 7;
-            is2xSpin = true;
+            isExSpin = true;
         }
         else if (resultValueEx == "4x")
         {
             finalResultValue = 8;
-            is2xSpin = true;
+            isExSpin = true;
         }
 
         if (allowSpin && !string.IsNullOrEmpty(prevSlotCode) && prevSlotCode != lastDisplaySlotCode)
@@ -433,7 +433,7 @@ public class SlotGameController : MonoBehaviour
                     wheelSpinner.StartSpinToResult(prevResultValue, prevSlotCode);
 
                 if (centerReelController != null)
-                    centerReelController.StartSpin(finalResultValue, is2xSpin);
+                    centerReelController.StartSpin(finalResultValue, isExSpin);
             }
 
             SetStatus("Spinning...");
